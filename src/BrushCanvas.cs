@@ -1,0 +1,154 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace abrViewer.NET
+{
+
+	public class BrushCanvas:PictureBox
+	{		
+		public static int fix_W=80;
+		public static int fix_H=(int)Math.Round(fix_W*0.75);
+		private int origImgW;
+		private int origImgH;
+		private Image x;
+		private int fix_iW=fix_W-10;
+		private int fix_iH=fix_H-10;
+		public int brushIndex;
+		public int setIndex;
+		public bool selecta;
+		public bool isHighl;
+		private System.Drawing.Color m_backColor;
+		private System.Drawing.Font fn = new System.Drawing.Font("Verdana", 7);
+
+		public BrushCanvas(int m_left, int m_top,int k, Color backCol, bool isHighlight,int in_setIndex)
+		{
+			this.SetStyle(ControlStyles.UserPaint | 
+										ControlStyles.ResizeRedraw|
+										ControlStyles.SupportsTransparentBackColor |
+										ControlStyles.AllPaintingInWmPaint |
+										ControlStyles.DoubleBuffer,true);
+			brushIndex=k;
+			setIndex=in_setIndex;
+			isHighl=isHighlight;
+			m_backColor=backCol;
+			x=Image.FromFile(Application.StartupPath+"/temp/"+brushIndex.ToString()+".png");
+			origImgW=x.Width;
+			origImgH=x.Height;
+			this.Width=fix_W;
+			this.Height=fix_H;
+			this.Image=x;
+			double scDim,scDimy;
+			
+			if(x.Width>fix_iW && x.Height<=fix_iH)
+			{
+				double perc=(double)fix_iW/(double)x.Width*100;
+				scDim=fix_iW;
+				scDimy=Math.Round((x.Height/100d)*perc);
+				if (scDim<1)
+					scDim=1;
+				if (scDimy<1)
+					scDimy=1;
+				this.Image = new Bitmap(x, (int)scDim, (int)scDimy);
+			}
+			if(x.Height>fix_iH && x.Width<=fix_iW)
+			{
+				double perc=(double)fix_iH/(double)x.Height*100;
+				scDim=Math.Round((x.Width/100d)*perc);
+				scDimy=fix_iH;
+				if (scDim<1)
+					scDim=1;
+				if (scDimy<1)
+					scDimy=1;
+				this.Image = new Bitmap(x, (int)scDim, (int)scDimy);
+			}
+			if(x.Width>fix_iW && x.Height>fix_iH)
+			{
+				if((double)x.Height/(double)x.Width>(double)fix_iH/(double)fix_iW)
+				{
+					double perc=(double)fix_iH/(double)x.Height*100;
+					scDim=Math.Round((x.Width/100d)*perc);
+					scDimy=fix_iH;
+				}
+				else
+				{
+					double perc=(double)fix_iW/(double)x.Width*100;
+					scDim=fix_iW;
+					scDimy=Math.Round((x.Height/100d)*perc);
+				}
+				if (scDim<1)
+					scDim=1;
+				if (scDimy<1)
+					scDimy=1;
+				this.Image = new Bitmap(x, (int)scDim, (int)scDimy);
+			}
+			this.Top=m_top;
+			this.Left=m_left;
+			this.SizeMode=PictureBoxSizeMode.CenterImage;
+			this.BorderStyle=BorderStyle.FixedSingle;
+			this.BackColor = backCol;
+		}
+
+		public void clean()
+		{
+			this.Invalidate ();
+		}
+
+		public static void changeFixSize(int w)
+		{
+			fix_W=w;
+			fix_H=(int)Math.Round(fix_W*0.75);
+		}
+
+		protected override void OnClick(EventArgs e)
+		{
+			base.OnClick (e);
+			MainForm m = (MainForm)this.Parent.Parent;
+			foreach(BrushCanvas b in this.Parent.Controls)
+			{
+				b.selecta=false;
+				b.isHighl=false;
+				b.Invalidate();
+			}
+			selecta=true;
+			this.Invalidate();
+			this.Parent.Focus();
+		}
+
+		protected override void OnDoubleClick(EventArgs e)
+		{
+			base.OnDoubleClick (e);
+			pictContainer pc = new pictContainer(x,m_backColor);
+			pc.Show();
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove (e);
+			this.Parent.Focus();
+		}
+		private void InitializeComponent()
+		{
+		}
+
+		protected override void OnPaint(PaintEventArgs e)
+		{
+			base.OnPaint (e);
+			
+
+			if(selecta)
+			{
+				e.Graphics.DrawRectangle(new Pen(Color.Blue, 2), 0, 0, this.Width-2, this.Height-2);
+				e.Graphics.FillRectangle(new SolidBrush(Color.Blue), 5, 5, e.Graphics.MeasureString(origImgW.ToString(),fn).Width + e.Graphics.MeasureString(origImgH.ToString(),fn).Width + 8, 12);
+				e.Graphics.DrawString(origImgW.ToString()+"; "+origImgH.ToString(), fn, new SolidBrush(Color.White), 5, 5);
+			}
+
+			if(isHighl)
+			{
+				Color col = this.BackColor;
+				Color diffColor=Color.FromArgb(255-col.R,255-col.G,255-col.B);
+				e.Graphics.DrawRectangle(new Pen(diffColor, 2), 3, 3, this.Width-8, this.Height-8);
+			}
+		}
+	}
+}
