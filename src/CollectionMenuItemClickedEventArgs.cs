@@ -3,6 +3,8 @@ using System.Windows.Forms;
 
 namespace abrViewer.NET
 {	
+	public delegate void CollectionMenuItemClickHandler(object sender, CollectionMenuItemClickedEventArgs e);
+
 	public class CollectionMenuItemClickedEventArgs : EventArgs
 		{
 			public readonly CollectionNode node;

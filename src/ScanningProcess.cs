@@ -104,6 +104,11 @@ namespace abrViewer.NET
 			if (!directory.Exists)
 				directory.Create();
 
+			saveBrushImg(imgOut);
+		}
+
+		private void saveBrushImg(Image imgOut)
+		{
 			imgOut.Save(Application.StartupPath+"/temp/"+staticsCollector.counter.ToString()+".png",ImageFormat.Png);
 			sob.brushes.Add(new Brush(staticsCollector.backgroundColor,staticsCollector.counter));
 			staticsCollector.counter++;

@@ -26,7 +26,6 @@ namespace abrViewer.NET
 			brushCount=0;
 			foreach(SetOfBrushes sob in openedSet)
 			{
-				brushCount++;
 				foreach(Brush b in sob.brushes)
 				{
 					Type t=b.GetType();
