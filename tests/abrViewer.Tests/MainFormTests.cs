@@ -80,7 +80,7 @@ namespace abrViewer.Tests
 
 		private string write(string name, byte[] abr)
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(m_dir, name)));
+			Directory.CreateDirectory(m_dir);
 			File.WriteAllBytes(Path.Combine(m_dir, name), abr);
 			return Path.Combine(m_dir, name);
 		}
