@@ -31,7 +31,7 @@ namespace abrViewer.NET
 			previewCanvas2.AutoScroll = true;
 			previewCanvas2.Resize += (s, e) =>
 			{
-				if ((previewCanvas2.Width - SystemInformation.VerticalScrollBarWidth) / BrushCanvas.fix_W != staticsCollector.imgPerRow)
+				if (imgPerRow(panelWidth()) != staticsCollector.imgPerRow)
 					showBrushes();
 			};
 			listBox2.Dock = DockStyle.Left;
@@ -111,8 +111,8 @@ namespace abrViewer.NET
 
 		private void showBrushes()
 		{
-			staticsCollector.panelwidth = previewCanvas2.Width - SystemInformation.VerticalScrollBarWidth;
-			staticsCollector.imgPerRow = Math.Max(1, staticsCollector.panelwidth / BrushCanvas.fix_W);
+			staticsCollector.panelwidth = panelWidth();
+			staticsCollector.imgPerRow = imgPerRow(staticsCollector.panelwidth);
 			Point origin = previewCanvas2.AutoScrollPosition;
 			previewCanvas2.SuspendLayout();
 			while (previewCanvas2.Controls.Count > 0)
@@ -130,6 +130,17 @@ namespace abrViewer.NET
 				}
 			}
 			previewCanvas2.ResumeLayout();
+		}
+
+		//room is always left for the vertical scroll bar, so a row does not change when it appears
+		private int panelWidth()
+		{
+			return previewCanvas2.Width - SystemInformation.VerticalScrollBarWidth;
+		}
+
+		private static int imgPerRow(int panelwidth)
+		{
+			return Math.Max(1, panelwidth / BrushCanvas.fix_W);
 		}
 
 		private void highlightSets(object sender, EventArgs e)
