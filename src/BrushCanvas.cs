@@ -138,16 +138,18 @@ namespace abrViewer.NET
 
 			if(selecta)
 			{
-				e.Graphics.DrawRectangle(new Pen(Color.Blue, 2), 0, 0, this.Width-2, this.Height-2);
-				e.Graphics.FillRectangle(new SolidBrush(Color.Blue), 5, 5, e.Graphics.MeasureString(origImgW.ToString(),fn).Width + e.Graphics.MeasureString(origImgH.ToString(),fn).Width + 8, 12);
-				e.Graphics.DrawString(origImgW.ToString()+"; "+origImgH.ToString(), fn, new SolidBrush(Color.White), 5, 5);
+				using (Pen frame = new Pen(Color.Blue, 2))
+					e.Graphics.DrawRectangle(frame, 0, 0, this.Width-2, this.Height-2);
+				e.Graphics.FillRectangle(Brushes.Blue, 5, 5, e.Graphics.MeasureString(origImgW.ToString(),fn).Width + e.Graphics.MeasureString(origImgH.ToString(),fn).Width + 8, 12);
+				e.Graphics.DrawString(origImgW.ToString()+"; "+origImgH.ToString(), fn, Brushes.White, 5, 5);
 			}
 
 			if(isHighl)
 			{
 				Color col = this.BackColor;
 				Color diffColor=Color.FromArgb(255-col.R,255-col.G,255-col.B);
-				e.Graphics.DrawRectangle(new Pen(diffColor, 2), 3, 3, this.Width-8, this.Height-8);
+				using (Pen frame = new Pen(diffColor, 2))
+					e.Graphics.DrawRectangle(frame, 3, 3, this.Width-8, this.Height-8);
 			}
 		}
 	}

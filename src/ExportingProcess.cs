@@ -61,20 +61,28 @@ namespace abrViewer.NET
 				m_form.Invoke(m_form.m_DelegateAddString,new object[]{message,percent});
 				//end of GUI invokings
 				
-				drawImg=singleCanvas.Image;
-				
-				x=BrushCanvas.fix_W/2-drawImg.Width/2;
-				y=BrushCanvas.fix_H/2-drawImg.Height/2;
-				//draw the containers
-				g.FillRectangle(new SolidBrush(singleCanvas.BackColor),k*BrushCanvas.fix_W,c*BrushCanvas.fix_H,BrushCanvas.fix_W,BrushCanvas.fix_H);
-				//draws the sketchy line
-				g.DrawRectangle(lines,k*BrushCanvas.fix_W,c*BrushCanvas.fix_H,BrushCanvas.fix_W,BrushCanvas.fix_H);
-				//draws brush image at the center of the corresponding container
-				g.DrawImage(drawImg,k*BrushCanvas.fix_W+x,c*BrushCanvas.fix_H+y,drawImg.Width,drawImg.Height);
+				//the canvases and their images belong to the GUI thread, which paints them: read and draw them there
+				m_form.Invoke((System.Windows.Forms.MethodInvoker)delegate
+				{
+					drawImg=singleCanvas.Image;
+					
+					x=BrushCanvas.fix_W/2-drawImg.Width/2;
+					y=BrushCanvas.fix_H/2-drawImg.Height/2;
+					//draw the containers
+					using(SolidBrush back=new SolidBrush(singleCanvas.BackColor))
+						g.FillRectangle(back,k*BrushCanvas.fix_W,c*BrushCanvas.fix_H,BrushCanvas.fix_W,BrushCanvas.fix_H);
+					//draws the sketchy line
+					g.DrawRectangle(lines,k*BrushCanvas.fix_W,c*BrushCanvas.fix_H,BrushCanvas.fix_W,BrushCanvas.fix_H);
+					//draws brush image at the center of the corresponding container
+					g.DrawImage(drawImg,k*BrushCanvas.fix_W+x,c*BrushCanvas.fix_H+y,drawImg.Width,drawImg.Height);
+				});
 				
 				//see if the event "stop" has been received. If yes exit working thread
 				if(m_EventStop.WaitOne(0,true))
 				{
+					g.Dispose();
+					pic.Dispose();
+					lines.Dispose();
 					m_EventStopped.Set();
 					return;
 				}
@@ -92,6 +100,9 @@ namespace abrViewer.NET
 			
 			//save the final result
 			pic.Save(path,ImageFormat.Png);
+			g.Dispose();
+			pic.Dispose();
+			lines.Dispose();
 			
 			//invoke message to the MainForm
 			m_form.Invoke(m_form.m_Delegate3ThreadFinished);

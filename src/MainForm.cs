@@ -105,7 +105,13 @@ namespace abrViewer.NET
 		private void scanFinished()
 		{
 			for (int s = listBox2.Items.Count; s < staticsCollector.openedSet.Count; s++)
-				listBox2.Items.Add(((SetOfBrushes)staticsCollector.openedSet[s]).fileName);
+			{
+				SetOfBrushes sob = (SetOfBrushes)staticsCollector.openedSet[s];
+				listBox2.Items.Add(sob.fileName);
+				//the background may have been chosen while the set was scanned
+				foreach (Brush b in sob.brushes)
+					b.backColor = staticsCollector.backgroundColor;
+			}
 			showBrushes();
 		}
 
@@ -172,8 +178,9 @@ namespace abrViewer.NET
 		{
 			staticsCollector.backgroundColor = color;
 			staticsCollector.autoBackize = false;
-			foreach (SetOfBrushes sob in staticsCollector.openedSet)
-				foreach (Brush b in sob.brushes)
+			//only the listed sets: a running scan may be adding the next one, which scanFinished colours
+			for (int s = 0; s < listBox2.Items.Count; s++)
+				foreach (Brush b in ((SetOfBrushes)staticsCollector.openedSet[s]).brushes)
 					b.backColor = color;
 			showBrushes();
 		}

@@ -82,6 +82,7 @@ namespace abrViewer.NET
 			Marshal.Copy(pixels, 0, bits.Scan0, pixels.Length);
 			imgOut.UnlockBits(bits);
 			saveBrushImg(imgOut);
+			imgOut.Dispose();
 		}
 		#endregion
 	}

@@ -83,6 +83,7 @@ namespace abrViewer.NET
 					MessageBox.Show("Version of one or more brush sets not supported.");
 					break;
 			}
+			fs.Close();
 
 			staticsCollector.openedSet.Add(sob);
 			sob.index=staticsCollector.openedSet.Count;
@@ -98,6 +99,9 @@ namespace abrViewer.NET
 			RectangleF layoutObj = new RectangleF(5, 5, 230, 170);
 			System.Drawing.Brush brushObj = new SolidBrush(Color.Blue);
 			g.DrawString(Path.GetFileName(strFilePath), fontObj, brushObj, layoutObj);
+			g.Dispose();
+			fontObj.Dispose();
+			brushObj.Dispose();
 
 			//creazione directory temporanea
 			DirectoryInfo directory = new DirectoryInfo(Application.StartupPath+"/temp/");
@@ -105,6 +109,7 @@ namespace abrViewer.NET
 				directory.Create();
 
 			saveBrushImg(imgOut);
+			imgOut.Dispose();
 		}
 
 		private void saveBrushImg(Image imgOut)

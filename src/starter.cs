@@ -19,7 +19,8 @@ namespace abrViewer.NET
 			{
 				if(str.Split('=')[0].ToLower()=="/u")
 				{
-					string pathMsi = str.Split('=')[1];
+					//a bare /u hands msiexec an empty name
+					string pathMsi = (str + "=").Split('=')[1];
 					string systempath = Environment.GetFolderPath(Environment.SpecialFolder.System);
 					ProcessStartInfo psi = 
 						new ProcessStartInfo(systempath + "\\msiexec.exe", "/i \"" + pathMsi.Replace("\"", "") + "\"");
