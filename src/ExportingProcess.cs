@@ -22,7 +22,7 @@ namespace abrViewer.NET
 			m_form=form;
 		}
 		
-		public void g1gantizza(string path)
+		public void gigantizza(string path)
 		//draws every preview canvas into one big grid image and saves it as png
 		{
 			//temporary variables for use in the inner loops

@@ -203,7 +203,7 @@ namespace abrViewer.NET
 		{
 			SaveFileDialog dialog = new SaveFileDialog { Filter = "PNG image (*.png)|*.png" };
 			if (dialog.ShowDialog() == DialogResult.OK)
-				export(ep => ep.g1gantizza(dialog.FileName));
+				export(ep => ep.gigantizza(dialog.FileName));
 		}
 
 		private void collectionClicked(object sender, CollectionMenuItemClickedEventArgs e)

@@ -206,7 +206,7 @@ namespace abrViewer.Tests
 			Assert.Equal(new[] { "two_0.png", "two_1.png" }, Directory.GetFiles(selected).Select(Path.GetFileName).OrderBy(n => n));
 
 			string grid = Path.Combine(m_dir, "grid.png");
-			export(ep => ep.g1gantizza(grid));
+			export(ep => ep.gigantizza(grid));
 			int rows = (5 + staticsCollector.imgPerRow - 1) / staticsCollector.imgPerRow;
 			using (Bitmap img = new Bitmap(grid))
 			{
