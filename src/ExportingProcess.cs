@@ -105,7 +105,7 @@ namespace abrViewer.NET
 			lines.Dispose();
 			
 			//invoke message to the MainForm
-			m_form.Invoke(m_form.m_Delegate3ThreadFinished);
+			m_form.Invoke(m_form.m_DelegateExportFinished);
 		}
 		
 		public void immaginizza(string pathfold)
@@ -142,7 +142,7 @@ namespace abrViewer.NET
 			}//end of set file iterations
 			
 			//invoke message to the MainForm
-			m_form.Invoke(m_form.m_Delegate3ThreadFinished);
+			m_form.Invoke(m_form.m_DelegateExportFinished);
 		}
 		
 		public void immaginizza_selected(string pathfold)
@@ -188,7 +188,7 @@ namespace abrViewer.NET
 			}//end of set file iterations
 			
 			//invoke message to the MainForm
-			m_form.Invoke(m_form.m_Delegate3ThreadFinished);
+			m_form.Invoke(m_form.m_DelegateExportFinished);
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace abrViewer.NET
 		public ListBox listBox2 = new ListBox();
 		public Action<string, double> m_DelegateAddString;
 		public MethodInvoker m_DelegateThreadFinished;
-		public MethodInvoker m_Delegate3ThreadFinished;
+		public MethodInvoker m_DelegateExportFinished;
 		private StatusBar statusBar1 = new StatusBar();
 		private ProgressBar progressBar1 = new ProgressBar();
 		private ManualResetEvent m_EventStop = new ManualResetEvent(false);
@@ -47,7 +47,7 @@ namespace abrViewer.NET
 				progressBar1.Value = (int)percent;
 			};
 			m_DelegateThreadFinished = scanFinished;
-			m_Delegate3ThreadFinished = () => statusBar1.Text = "Export finished.";
+			m_DelegateExportFinished = () => statusBar1.Text = "Export finished.";
 
 			Menu = new MainMenu(new MenuItem[] {
 				new MenuItem("&File", new MenuItem[] {
