@@ -127,8 +127,8 @@ namespace abrViewer.NET
 					//end of GUI invokings
 					
 					//the bitmap was saved to temp using index, copied to destination using filename
-					string destFileName=System.Windows.Forms.Application.StartupPath + "/temp/"+singleBrush.indexOfBrush+".png";
-					File.Copy(destFileName,pathfold+"/"+tmp.fileName+"_"+k+".png",true);
+					string tempFileName=System.Windows.Forms.Application.StartupPath + "/temp/"+singleBrush.indexOfBrush+".png";
+					File.Copy(tempFileName,pathfold+"/"+tmp.fileName+"_"+k+".png",true);
 					
 					//see if the event "stop" has been received. If yes exit working thread
 					if(m_EventStop.WaitOne(0,true))
@@ -173,8 +173,8 @@ namespace abrViewer.NET
 					//end of GUI invokings
 					
 					//copy the bitmap saved in the temp/ folder under its brush index
-					string destFileName=System.Windows.Forms.Application.StartupPath + "/temp/"+singleBrush.indexOfBrush+".png";
-					File.Copy(destFileName,pathfold+"/"+tmp.fileName+"_"+k+".png",true);
+					string tempFileName=System.Windows.Forms.Application.StartupPath + "/temp/"+singleBrush.indexOfBrush+".png";
+					File.Copy(tempFileName,pathfold+"/"+tmp.fileName+"_"+k+".png",true);
 					
 					//see if the event "stop" has been received. If yes exit working thread
 					if(m_EventStop.WaitOne(0,true))
