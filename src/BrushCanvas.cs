@@ -11,7 +11,7 @@ namespace abrViewer.NET
 		public static int fix_H=(int)Math.Round(fix_W*0.75);
 		private int origImgW;
 		private int origImgH;
-		private Image x;
+		private Image origImg;
 		private int fix_iW=fix_W-10;
 		private int fix_iH=fix_H-10;
 		public int brushIndex;
@@ -32,55 +32,55 @@ namespace abrViewer.NET
 			setIndex=in_setIndex;
 			isHighl=isHighlight;
 			m_backColor=backCol;
-			x=Image.FromFile(Application.StartupPath+"/temp/"+brushIndex.ToString()+".png");
-			origImgW=x.Width;
-			origImgH=x.Height;
+			origImg=Image.FromFile(Application.StartupPath+"/temp/"+brushIndex.ToString()+".png");
+			origImgW=origImg.Width;
+			origImgH=origImg.Height;
 			this.Width=fix_W;
 			this.Height=fix_H;
-			this.Image=x;
+			this.Image=origImg;
 			double scDim,scDimy;
 			
-			if(x.Width>fix_iW && x.Height<=fix_iH)
+			if(origImg.Width>fix_iW && origImg.Height<=fix_iH)
 			{
-				double perc=(double)fix_iW/(double)x.Width*100;
+				double perc=(double)fix_iW/(double)origImg.Width*100;
 				scDim=fix_iW;
-				scDimy=Math.Round((x.Height/100d)*perc);
+				scDimy=Math.Round((origImg.Height/100d)*perc);
 				if (scDim<1)
 					scDim=1;
 				if (scDimy<1)
 					scDimy=1;
-				this.Image = new Bitmap(x, (int)scDim, (int)scDimy);
+				this.Image = new Bitmap(origImg, (int)scDim, (int)scDimy);
 			}
-			if(x.Height>fix_iH && x.Width<=fix_iW)
+			if(origImg.Height>fix_iH && origImg.Width<=fix_iW)
 			{
-				double perc=(double)fix_iH/(double)x.Height*100;
-				scDim=Math.Round((x.Width/100d)*perc);
+				double perc=(double)fix_iH/(double)origImg.Height*100;
+				scDim=Math.Round((origImg.Width/100d)*perc);
 				scDimy=fix_iH;
 				if (scDim<1)
 					scDim=1;
 				if (scDimy<1)
 					scDimy=1;
-				this.Image = new Bitmap(x, (int)scDim, (int)scDimy);
+				this.Image = new Bitmap(origImg, (int)scDim, (int)scDimy);
 			}
-			if(x.Width>fix_iW && x.Height>fix_iH)
+			if(origImg.Width>fix_iW && origImg.Height>fix_iH)
 			{
-				if((double)x.Height/(double)x.Width>(double)fix_iH/(double)fix_iW)
+				if((double)origImg.Height/(double)origImg.Width>(double)fix_iH/(double)fix_iW)
 				{
-					double perc=(double)fix_iH/(double)x.Height*100;
-					scDim=Math.Round((x.Width/100d)*perc);
+					double perc=(double)fix_iH/(double)origImg.Height*100;
+					scDim=Math.Round((origImg.Width/100d)*perc);
 					scDimy=fix_iH;
 				}
 				else
 				{
-					double perc=(double)fix_iW/(double)x.Width*100;
+					double perc=(double)fix_iW/(double)origImg.Width*100;
 					scDim=fix_iW;
-					scDimy=Math.Round((x.Height/100d)*perc);
+					scDimy=Math.Round((origImg.Height/100d)*perc);
 				}
 				if (scDim<1)
 					scDim=1;
 				if (scDimy<1)
 					scDimy=1;
-				this.Image = new Bitmap(x, (int)scDim, (int)scDimy);
+				this.Image = new Bitmap(origImg, (int)scDim, (int)scDimy);
 			}
 			this.Top=m_top;
 			this.Left=m_left;
@@ -118,7 +118,7 @@ namespace abrViewer.NET
 		protected override void OnDoubleClick(EventArgs e)
 		{
 			base.OnDoubleClick (e);
-			pictContainer pc = new pictContainer(x,m_backColor);
+			pictContainer pc = new pictContainer(origImg,m_backColor);
 			pc.Show();
 		}
 
