@@ -16,7 +16,7 @@ namespace abrViewer.NET
 		private int fix_iH=fix_H-10;
 		public int brushIndex;
 		public int setIndex;
-		public bool selecta;
+		public bool selected;
 		public bool isHighl;
 		private System.Drawing.Color m_backColor;
 		private System.Drawing.Font fn = new System.Drawing.Font("Verdana", 7);
@@ -106,11 +106,11 @@ namespace abrViewer.NET
 			MainForm m = (MainForm)this.Parent.Parent;
 			foreach(BrushCanvas b in this.Parent.Controls)
 			{
-				b.selecta=false;
+				b.selected=false;
 				b.isHighl=false;
 				b.Invalidate();
 			}
-			selecta=true;
+			selected=true;
 			this.Invalidate();
 			this.Parent.Focus();
 		}
@@ -136,7 +136,7 @@ namespace abrViewer.NET
 			base.OnPaint (e);
 			
 
-			if(selecta)
+			if(selected)
 			{
 				using (Pen frame = new Pen(Color.Blue, 2))
 					e.Graphics.DrawRectangle(frame, 0, 0, this.Width-2, this.Height-2);
