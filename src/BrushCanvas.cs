@@ -103,7 +103,6 @@ namespace abrViewer.NET
 		protected override void OnClick(EventArgs e)
 		{
 			base.OnClick (e);
-			MainForm m = (MainForm)this.Parent.Parent;
 			foreach(BrushCanvas b in this.Parent.Controls)
 			{
 				b.selected=false;

@@ -28,7 +28,6 @@ namespace abrViewer.NET
 			{
 				foreach(Brush b in sob.brushes)
 				{
-					Type t=b.GetType();
 					brushCount++;
 				}
 			}
