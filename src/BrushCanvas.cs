@@ -42,7 +42,7 @@ namespace abrViewer.NET
 			
 			if(origImg.Width>fix_iW && origImg.Height<=fix_iH)
 			{
-				double perc=(double)fix_iW/(double)origImg.Width*100;
+				double perc=(double)fix_iW/origImg.Width*100;
 				scDim=fix_iW;
 				scDimy=Math.Round((origImg.Height/100d)*perc);
 				if (scDim<1)
@@ -53,7 +53,7 @@ namespace abrViewer.NET
 			}
 			if(origImg.Height>fix_iH && origImg.Width<=fix_iW)
 			{
-				double perc=(double)fix_iH/(double)origImg.Height*100;
+				double perc=(double)fix_iH/origImg.Height*100;
 				scDim=Math.Round((origImg.Width/100d)*perc);
 				scDimy=fix_iH;
 				if (scDim<1)
@@ -64,15 +64,15 @@ namespace abrViewer.NET
 			}
 			if(origImg.Width>fix_iW && origImg.Height>fix_iH)
 			{
-				if((double)origImg.Height/(double)origImg.Width>(double)fix_iH/(double)fix_iW)
+				if((double)origImg.Height/origImg.Width>(double)fix_iH/fix_iW)
 				{
-					double perc=(double)fix_iH/(double)origImg.Height*100;
+					double perc=(double)fix_iH/origImg.Height*100;
 					scDim=Math.Round((origImg.Width/100d)*perc);
 					scDimy=fix_iH;
 				}
 				else
 				{
-					double perc=(double)fix_iW/(double)origImg.Width*100;
+					double perc=(double)fix_iW/origImg.Width*100;
 					scDim=fix_iW;
 					scDimy=Math.Round((origImg.Height/100d)*perc);
 				}

@@ -30,7 +30,7 @@ namespace abrViewer.NET
 			double percent;
 			
 			//calculate the image height parameter
-			double H=(double)staticsCollector.getBrushCount()/(double)staticsCollector.imgPerRow;
+			double H=(double)staticsCollector.getBrushCount()/staticsCollector.imgPerRow;
 			int H_image=staticsCollector.getBrushCount()/staticsCollector.imgPerRow;
 			if(H-H_image>0)
 				H_image++;
@@ -57,7 +57,7 @@ namespace abrViewer.NET
 				
 				//invoke GUI events
 				message="Generating image...";
-				percent=Math.Round(((double)(l+1)/(double)staticsCollector.getBrushCount())*100);
+				percent=Math.Round(((double)(l+1)/staticsCollector.getBrushCount())*100);
 				m_form.Invoke(m_form.m_DelegateAddString,new object[]{message,percent});
 				//end of GUI invokings
 				
@@ -122,7 +122,7 @@ namespace abrViewer.NET
 				{
 					//invoke GUI events
 					message="Exporting image "+(k+1)+" of "+staticsCollector.getBrushCount();
-					percent=Math.Round(((double)(k+1)/(double)staticsCollector.getBrushCount())*100);
+					percent=Math.Round(((double)(k+1)/staticsCollector.getBrushCount())*100);
 					m_form.Invoke(m_form.m_DelegateAddString,new object[]{message,percent});
 					//end of GUI invokings
 					
@@ -168,7 +168,7 @@ namespace abrViewer.NET
 				{
 					//invoke GUI events
 					message="Exporting image "+(k+1)+" of "+BrushesToExport;
-					percent=Math.Round(((double)(k+1)/(double)BrushesToExport)*100);
+					percent=Math.Round(((double)(k+1)/BrushesToExport)*100);
 					m_form.Invoke(m_form.m_DelegateAddString,new object[]{message,percent});
 					//end of GUI invokings
 					

@@ -37,7 +37,7 @@ namespace abrViewer.NET
 			{
 				message="Scanning set "+(setNumber+1).ToString()+" of "+m_files.Length.ToString();
 				setNumber++;
-				percent=Math.Round((double)setNumber/(double)m_files.Length*100);
+				percent=Math.Round((double)setNumber/m_files.Length*100);
 				
 				sob=new SetOfBrushes(fileAbr);
 				scanAbr(fileAbr);
